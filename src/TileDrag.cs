@@ -106,7 +106,7 @@ public class TileDrag : MonoBehaviour
 
         isSnapBack = true;
         tile.mover.MoveTo(new Mover.Target.Point(nearestSolvedCellWorld),
-                          Mover.AtTarget.Stop,
+                          Mover.AtTarget.StopAt,
                           new Mover.Step.Lerp(tile.grid.snapSpeed),
                           0.05f,
                           new SnapBackDone(this),
@@ -194,12 +194,12 @@ public class TileDrag : MonoBehaviour
                 }
             }
 
-            // Stay keeps the mover on target while the drag goes on; each frame replaces the
+            // Continue keeps the mover on target while the drag goes on; each frame replaces the
             // previous target.
             tile
                 .mover
                 .MoveTo(new Mover.Target.Point(newTarget),
-                        Mover.AtTarget.Stay,
+                        Mover.AtTarget.Continue,
                         new Mover.Step.Lerp(tile.grid.dragSpeed),
                         null,
                         new SendPushDone(this, pushDirection));
