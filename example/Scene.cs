@@ -62,7 +62,7 @@ public class Scene {
       Engine.keys.Remove(key);
       return true;
     }
-    var numbers = new int[words.Length - Math.Min(words.Length, 1)];
+    var numbers = new int[Math.Max(words.Length - 1, 0)];
     for (int i = 0; i < numbers.Length; i++) {
       if (!int.TryParse(words[i + 1], out numbers[i])) {
         return false;
