@@ -110,6 +110,7 @@ public class Mover : MonoBehaviour {
         }
         onStep?.apply_void(this);
         onDone?.apply_void(this);
+        return;
       }
     }
     
