@@ -108,7 +108,7 @@ public class TileDrag : MonoBehaviour
         tile.mover.MoveTo(new Mover.Target.Point(nearestSolvedCellWorld),
                           Mover.AtTarget.StopAt,
                           new Mover.Step.Lerp(tile.grid.snapSpeed),
-                          0.05f,
+                          Mover.defaultSqrHitRadius,
                           new SnapBackDone(this),
                           new SendPushDone(this, pushDirection));
         // Drag state is cleared right away, but isSnapBack stays true until the snap move calls
