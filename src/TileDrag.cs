@@ -110,7 +110,7 @@ public class TileDrag : MonoBehaviour
                           new Mover.Step.Lerp(tile.grid.snapSpeed),
                           Mover.defaultSqrHitRadius,
                           new SnapBackDone(this),
-                          new SendPushDone(this, pushDirection));
+                          new SendPushStep(this, pushDirection));
         // Drag state is cleared right away, but isSnapBack stays true until the snap move calls
         // SnapBackDone.
         Init();
@@ -202,7 +202,7 @@ public class TileDrag : MonoBehaviour
                         Mover.AtTarget.Continue,
                         new Mover.Step.Lerp(tile.grid.dragSpeed),
                         null,
-                        new SendPushDone(this, pushDirection));
+                        new SendPushStep(this, pushDirection));
         }
     }
 
@@ -227,13 +227,13 @@ public class TileDrag : MonoBehaviour
         }
     }
 
-    private sealed class SendPushDone : FunctionVoid<Mover>
+    private sealed class SendPushStep : FunctionVoid<Mover>
     {
         private readonly TileDrag drag;
 
         private readonly Direction4 pushDirection;
 
-        public SendPushDone(TileDrag drag, Direction4 pushDirection)
+        public SendPushStep(TileDrag drag, Direction4 pushDirection)
         {
             this.drag = drag;
             this.pushDirection = pushDirection;
