@@ -25,10 +25,9 @@ public class TileWrappedCopy : MonoBehaviour {
     // @PERFORMANCE 
     // Most of this should be fixed at start and shouldn't be set each time
     wrappedTile.transform.parent = tile.transform;
-    wrappedTile.transform.localScale = new Vector3(1f, 1f, 1f);
-    wrappedTile.transform.localPosition = new Vector3(0f, 0f, 0f);
-    var tileRenderer = wrappedTile.renderer;
-    tileRenderer.material = tile.renderer.material;
+    wrappedTile.transform.localScale = Vector3.one;
+    wrappedTile.transform.localPosition = Vector3.zero;
+    wrappedTile.renderer.material = tile.renderer.material;
     wrappedTile.Invariant();
     // Starts hidden until Update finds the tile over an edge.
     wrappedTile.gameObject.SetActive(false);
