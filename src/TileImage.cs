@@ -1,8 +1,7 @@
 using Nemerle.Core;
 using UnityEngine;
 
-/// <remarks>[Opacity: for clients  and
-///  for internal use: 
+/// <remarks>Invariant, checked by Invariant():
 ///    tile != null;
 ///    tile.image == this;
 ///    tile.grid != null;
@@ -11,7 +10,7 @@ using UnityEngine;
 ///    textureCellX >= 0;
 ///    textureCellY >= 0;
 ///    textureCellX < tile.grid.cellsX;
-///    textureCellY < tile.grid.cellsY; ].</remarks>
+///    textureCellY < tile.grid.cellsY;</remarks>
 public class TileImage : MonoBehaviour
 {
     private static void Assert(bool condition, int line, string expression)
