@@ -70,11 +70,10 @@ public class TileImage : MonoBehaviour
 
     public void ResetPosition()
     {
-        int u = textureCellX;
-        int v = textureCellY;
         // The tile is placed at the cell that matches its part of the picture, which is the solved
         // position.
-        transform.localPosition = tile.grid.CellToTileLocalPoint(new IntVector2(u, v));
+        transform.localPosition =
+            tile.grid.CellToTileLocalPoint(new IntVector2(textureCellX, textureCellY));
     }
 
     public int textureCellX = 0;
