@@ -14,7 +14,7 @@ public class Touches : MonoBehaviour {
 
   public void Start() {
     useTouch = SystemInfo.deviceType != DeviceType.Desktop; 
-    mousePosition = (Vector2)Input.mousePosition;
+    mousePosition = Input.mousePosition;
     prevMousePosition = mousePosition;
   }
 
@@ -23,7 +23,7 @@ public class Touches : MonoBehaviour {
       // Sampled once per frame, so deltaPosition is the move since the previous frame. Every Get
       // call in a frame sees the same delta.
       prevMousePosition = mousePosition;
-      mousePosition = (Vector2)Input.mousePosition;
+      mousePosition = Input.mousePosition;
     }
   }
 
