@@ -20,7 +20,7 @@ public struct TouchInfo {
 namespace TouchExtension {
   /// <summary>
   /// The Nullable overloads return false when there is no value, so a missing touch is not down,
-  /// pressed or released. The _IsUp variants then return true.
+  /// pressed or released. The IsUp variants then return true.
   /// </summary>
   internal static class Extensions {
     
@@ -32,7 +32,7 @@ namespace TouchExtension {
       || touch.phase == TouchPhase.Stationary;
     }
 
-    public static bool _IsUp(this Touch touch) {
+    public static bool IsUp(this Touch touch) {
       return !(IsDown(touch));
     }
 
@@ -51,15 +51,15 @@ namespace TouchExtension {
       return touch.HasValue && IsDown(touch.Value);
     }
 
-    public static bool _IsUp(this Nullable<Touch> touch) {
+    public static bool IsUp(this Nullable<Touch> touch) {
       return !(IsDown(touch));
     }
 
-    public static bool _IsPressed(this Nullable<Touch> touch) {
+    public static bool IsPressed(this Nullable<Touch> touch) {
       return touch.HasValue && IsPressed(touch.Value);
     }
 
-    public static bool _IsReleased(this Nullable<Touch> touch) {
+    public static bool IsReleased(this Nullable<Touch> touch) {
       return touch.HasValue && IsReleased(touch.Value);
     }
 
@@ -67,7 +67,7 @@ namespace TouchExtension {
       return touch.HasValue && touch.Value.isDown;
     }
 
-    public static bool _IsUp(this Nullable<TouchInfo> touch) {
+    public static bool IsUp(this Nullable<TouchInfo> touch) {
       return !(IsDown(touch));
     }
 
