@@ -53,11 +53,11 @@ public class Util {
   public static int Repeat(int t, int min, int max)
   {
     int res = t;
-    int max_ = checked(max - min);
+    int span = checked(max - min);
     while (res < min)
-      res = checked(res + max_);
+      res = checked(res + span);
     while (res >= max)
-      res = checked(res - max_);
+      res = checked(res - span);
     return res;
   } 
 
