@@ -279,17 +279,17 @@ public class TileGrid : MonoBehaviour
         // world size not determined here.  The camera viewport has a field of
         // view with a defined aspect ratio.  Our driving score is some fixed
         // logical area size in logical units, a logical size minor.
-        float logicalMinorScaleX = GameSceneGlobal.logicalScreenSizeMinor;
+        float logicalSizeMinor = GameSceneGlobal.logicalScreenSizeMinor;
         float scale;
         // A grid narrower than the screen is sized by height, otherwise by width, so the whole
         // grid always fits: 3 by 4 cells on a 16:9 screen gives 100 / 4 = 25 units per cell.
         if (aspect < mainCamera.aspect)
         {
-            scale = logicalMinorScaleX / cellsY;
+            scale = logicalSizeMinor / cellsY;
         }
         else
         {
-            scale = (logicalMinorScaleX * mainCamera.aspect) / cellsX;
+            scale = (logicalSizeMinor * mainCamera.aspect) / cellsX;
         }
 
         transform.localScale = new Vector3(scale, scale, 1);
