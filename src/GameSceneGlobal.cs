@@ -15,9 +15,9 @@ public class GameSceneGlobal : MonoBehaviour
         // Half the logical minor size and half the vertical field of view give the distance at
         // which that many units exactly fill the view's height, e.g. 50 / tan(30°) ≈ 86.6 for a
         // 60° field of view.
-        float ssminor = logicalScreenSizeMinor / 2f;
-        float fov = tileGrid.mainCamera.fieldOfView / 2f;
-        float dist = ssminor / Mathf.Tan(fov * Mathf.Deg2Rad);
+        float halfSizeMinor = logicalScreenSizeMinor / 2f;
+        float halfFov = tileGrid.mainCamera.fieldOfView / 2f;
+        float dist = halfSizeMinor / Mathf.Tan(halfFov * Mathf.Deg2Rad);
         tileGrid.mainCamera.transform.position = new Vector3(0, 0, -dist);
     }
 
