@@ -77,10 +77,10 @@ public class Mover : MonoBehaviour {
   }
 
   public void Update() {
-    Vector3 t;
+    Vector3 targetPoint;
     var point = this.target as Target.Point;
     if (point != null) {
-      t = point.point;
+      targetPoint = point.point;
     } else {
       // Only Target.Point is handled. Any other Target subclass, or null, throws.
       throw new MatchFailureException();
@@ -92,7 +92,7 @@ public class Mover : MonoBehaviour {
       // The fraction is t * deltaTime, so each frame covers a share of the remaining distance. For
       // example, t = 5 with a 0.02 s frame moves 10% of the way. The target is never quite
       // reached, so the hit radius decides arrival.
-      pos = Vector3.Lerp(transform.position, t, lerp.t * Time.deltaTime);
+      pos = Vector3.Lerp(transform.position, targetPoint, lerp.t * Time.deltaTime);
     } else {
       throw new MatchFailureException();
     }
@@ -100,13 +100,13 @@ public class Mover : MonoBehaviour {
 
 
     if (atTarget != AtTarget.Continue) {
-      var diff = t - transform.position;
+      var diff = targetPoint - transform.position;
       var dist = diff.sqrMagnitude;
       // The radius is squared to match sqrMagnitude. The default 0.05 is about 0.22 units.
       if (dist <= sqrHitRadius || Mathf.Approximately(dist, sqrHitRadius)) {
         this.enabled = false;
         if (atTarget == AtTarget.StopAt) {
-          this.transform.position = t;
+          this.transform.position = targetPoint;
         }
         onStep?.apply_void(this);
         onDone?.apply_void(this);
