@@ -139,12 +139,12 @@ public class GameTests {
     Mover mover = scene.grid.CurrTileAt(0, 0).mover;
     var target = new Vector3(25, 25, 0); // the centre of cell 1,1
     var done = new Counter();
-    mover.MoveTo(new Mover.Target.Point(target), Mover.AtTarget.StopAt, new Mover.Step.Lerp(10), 0.05f, done, null);
+    mover.MoveTo(new Mover.Target.Point(target), Mover.AtTarget.StopAt, new Mover.Step.Lerp(10), Mover.defaultSqrHitRadius, done, null);
     Run(scene, "wait 60");
     Assert.Equal(target, mover.transform.position);
     Assert.Equal(1, done.calls);
     var step = new Counter(); // already within the radius: arrives in one frame, one step
-    mover.MoveTo(new Mover.Target.Point(target), Mover.AtTarget.StopAt, new Mover.Step.Lerp(10), 0.05f, done, step);
+    mover.MoveTo(new Mover.Target.Point(target), Mover.AtTarget.StopAt, new Mover.Step.Lerp(10), Mover.defaultSqrHitRadius, done, step);
     Run(scene, "wait 1");
     Assert.Equal(1, step.calls);
     mover.MoveTo(new Elsewhere(), Mover.AtTarget.StopAt, new Mover.Step.Lerp(10));
